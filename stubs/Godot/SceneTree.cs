@@ -25,11 +25,7 @@ public class SceneTree
 	private volatile bool _quit;
 	private string _lastCanvas;
 
-	public SceneTree()
-	{
-		Root.EnterTree(this);
-		Root.Ready();
-	}
+	public SceneTree() => Root.EnterTree(this);
 
 	public Node Root { get; } = new() { Name = "root" };
 
@@ -42,6 +38,7 @@ public class SceneTree
 	public SceneTreeTimer CreateTimer(double timeSec)
 	{
 		var timer = new SceneTreeTimer();
+		// Filled before it is added, so the main loop never steps it empty and ends it at once.
 		var tween = new Tween();
 		tween.TweenInterval(timeSec).Finished += timer.Fire;
 		Add(tween);
@@ -99,9 +96,9 @@ public class SceneTree
 			if (_tweens.Count > 0) return;
 		var canvas = new StringBuilder("== canvas\n");
 		foreach (var node in Root.GetChildren()) Describe(node, 0, canvas);
-		if (canvas.ToString() == _lastCanvas) return;
-		_lastCanvas = canvas.ToString();
-		Console.Write(_lastCanvas);
+		var text = canvas.ToString();
+		if (text == _lastCanvas) return;
+		Console.Write(_lastCanvas = text);
 	}
 
 	private static void Describe(Node node, int depth, StringBuilder canvas)
