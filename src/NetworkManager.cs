@@ -36,8 +36,9 @@ public partial class NetworkManager : Node
 					l.Countdown.HideDisplaySafe();
 					l.Result.HideDisplaySafe();
 					// Idle appears one second later, matching the length of the InGameDisplay hide
-					// tween.
-					GetTree().CreateTimer(1).Timeout += () => { l.Idle.ShowDisplaySafe(); };
+					// tween. The timer is made on the main thread, as this handler runs on the
+					// receiving thread.
+					Callable.From(() => GetTree().CreateTimer(1).Timeout += () => { l.Idle.ShowDisplaySafe(); }).CallDeferred();
 					break;
 				case Mode.PreMatch:
 					l.Idle.HideDisplaySafe();

@@ -58,7 +58,7 @@ public class Node
 	}
 
 	/// <summary>Queues the method for the end of the frame.</summary>
-	public void CallDeferred(string method, params object[] args) => _tree.Queue(() => Call(method, args));
+	public void CallDeferred(string method, params object[] args) => SceneTree.Queue(() => Call(method, args));
 
 	private void Call(string method, object[] args) =>
 		GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)!

@@ -20,7 +20,7 @@ public class SceneTreeTimer
 public class SceneTree
 {
 	private readonly int _mainThread = Environment.CurrentManagedThreadId;
-	private readonly ConcurrentQueue<Action> _calls = new();
+	private static readonly ConcurrentQueue<Action> _calls = new();
 	private readonly List<Tween> _tweens = new();
 	private volatile bool _quit;
 	private string _lastCanvas;
@@ -31,7 +31,8 @@ public class SceneTree
 
 	internal bool IsMainThread => Environment.CurrentManagedThreadId == _mainThread;
 
-	internal void Queue(Action call) => _calls.Enqueue(call);
+	/// <summary>One queue for the process, as Godot's message queue, run by the main loop.</summary>
+	internal static void Queue(Action call) => _calls.Enqueue(call);
 
 	public Tween CreateTween() => Add(new Tween());
 

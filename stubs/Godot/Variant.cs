@@ -33,5 +33,14 @@ public readonly struct Callable
 
 	private Callable(Action<object> call) => Call = call;
 
+	public static Callable From(Action action) => new(_ => action());
+
 	public static Callable From<T>(Action<T> action) => new(value => action((T)value));
+
+	/// <summary>Queues the call for the main loop; safe from any thread.</summary>
+	public void CallDeferred()
+	{
+		var call = Call;
+		SceneTree.Queue(() => call(null));
+	}
 }
