@@ -112,7 +112,8 @@ public partial class NetworkManager : Node
 		{
 			Console.WriteLine($"ScoreUpdate => {e.packet.PointsTotal}");
 			l.Timer.SetScoreSafe(e.packet.PointsTotal);
-			l.Result.SetScore(e.packet.PointsA, e.packet.PointsB, e.packet.PointsC, e.packet.PointsD,
+			l.Result.CallThreadSafe(ResultDisplay.MethodName.SetScore,
+				e.packet.PointsA, e.packet.PointsB, e.packet.PointsC, e.packet.PointsD,
 				e.packet.PointsTotal);
 		};
 	}
