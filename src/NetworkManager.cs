@@ -7,12 +7,12 @@ namespace RenderBoxDisplay.scripts;
 
 public partial class NetworkManager : Node
 {
-	private RootManager l;
+	private RootManager _root;
 	private readonly Communicator _comm;
 
 	public NetworkManager(RootManager root)
 	{
-		l = root;
+		_root = root;
 		_comm = new Communicator();
 	}
 
@@ -23,40 +23,40 @@ public partial class NetworkManager : Node
 		_comm.OnTimer += (_, e) =>
 		{
 			Console.WriteLine($"TimerPacket => {e.Packet.Remaining}, {e.Packet.Mode}");
-			l.Timer.SetTimeSafe(e.Packet.Remaining);
+			_root.Timer.SetTimeSafe(e.Packet.Remaining);
 			// Every timer packet updates both timers before the mode decides which display is
 			// visible.
-			l.Countdown.TimerUpdateSafe(e.Packet.Remaining);
+			_root.Countdown.TimerUpdateSafe(e.Packet.Remaining);
 
 			switch (e.Packet.Mode)
 			{
 				case Mode.MatchEnded:
 				case Mode.Waiting:
-					l.Timer.HideDisplaySafe();
-					l.Countdown.HideDisplaySafe();
-					l.Result.HideDisplaySafe();
+					_root.Timer.HideDisplaySafe();
+					_root.Countdown.HideDisplaySafe();
+					_root.Result.HideDisplaySafe();
 					// Idle appears one second later, matching the length of the InGameDisplay hide
 					// tween. The timer is made on the main thread, as this handler runs on the
 					// receiving thread.
-					Callable.From(() => GetTree().CreateTimer(1).Timeout += () => { l.Idle.ShowDisplaySafe(); }).CallDeferred();
+					Callable.From(() => GetTree().CreateTimer(1).Timeout += () => { _root.Idle.ShowDisplaySafe(); }).CallDeferred();
 					break;
 				case Mode.PreMatch:
-					l.Idle.HideDisplaySafe();
-					l.Countdown.ShowDisplaySafe();
-					l.Result.HideDisplaySafe();
-					l.Timer.HideDisplaySafe();
+					_root.Idle.HideDisplaySafe();
+					_root.Countdown.ShowDisplaySafe();
+					_root.Result.HideDisplaySafe();
+					_root.Timer.HideDisplaySafe();
 					break;
 				case Mode.Shown:
-					l.Idle.HideDisplaySafe();
-					l.Countdown.HideDisplaySafe();
-					l.Result.ShowDisplaySafe();
-					l.Timer.HideDisplaySafe();
+					_root.Idle.HideDisplaySafe();
+					_root.Countdown.HideDisplaySafe();
+					_root.Result.ShowDisplaySafe();
+					_root.Timer.HideDisplaySafe();
 					break;
 				case Mode.Main:
-					l.Idle.HideDisplaySafe();
-					l.Countdown.HideDisplaySafe();
-					l.Result.HideDisplaySafe();
-					l.Timer.ShowDisplaySafe();
+					_root.Idle.HideDisplaySafe();
+					_root.Countdown.HideDisplaySafe();
+					_root.Result.HideDisplaySafe();
+					_root.Timer.ShowDisplaySafe();
 					break;
 				default:
 					// Any mode not listed throws inside the handler.
@@ -69,7 +69,7 @@ public partial class NetworkManager : Node
 			Console.WriteLine("TeamUpdate => (" + e.packet.Meta?.name + ")");
 			// Channel bytes scale to 0–1: 255 gives 1.0, 128 about 0.502. A missing glowColor
 			// passes null, which InGameDisplay turns into white.
-			l.Timer.SetTeamsSafe(e.packet.Meta?.name,
+			_root.Timer.SetTeamsSafe(e.packet.Meta?.name,
 				e.packet.Meta?.pallet?.glowColor is not null
 					? new Color(
 						e.packet.Meta.pallet.glowColor.r / 255f,
@@ -81,7 +81,7 @@ public partial class NetworkManager : Node
 			);
 
 			// Result gets the same glow colour plus the card colours, each null when absent.
-			l.Result.SetTeamsSafe(e.packet.Meta?.name,
+			_root.Result.SetTeamsSafe(e.packet.Meta?.name,
 				e.packet.Meta?.pallet?.glowColor is not null
 					? new Color(
 						e.packet.Meta.pallet.glowColor.r / 255f,
@@ -111,8 +111,8 @@ public partial class NetworkManager : Node
 		_comm.OnScoreUpdate += (_, e) =>
 		{
 			Console.WriteLine($"ScoreUpdate => {e.packet.PointsTotal}");
-			l.Timer.SetScoreSafe(e.packet.PointsTotal);
-			l.Result.CallThreadSafe(ResultDisplay.MethodName.SetScore,
+			_root.Timer.SetScoreSafe(e.packet.PointsTotal);
+			_root.Result.CallThreadSafe(ResultDisplay.MethodName.SetScore,
 				e.packet.PointsA, e.packet.PointsB, e.packet.PointsC, e.packet.PointsD,
 				e.packet.PointsTotal);
 		};
