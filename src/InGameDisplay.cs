@@ -76,10 +76,10 @@ public partial class InGameDisplay : Node2D, IDisplay
 		tween.Finished += () => { _shown = false; };
 	}
 
-	private void SetTeams(string leftName, Color leftColor)
+	private void SetTeams(string teamName, Color gradientColor)
 	{
-		_teamName.CallDeferred(Label.MethodName.SetText, leftName);
-		_gradient.CallDeferred(CanvasItem.MethodName.SetModulate, leftColor);
+		_teamName.CallDeferred(Label.MethodName.SetText, teamName);
+		_gradient.CallDeferred(CanvasItem.MethodName.SetModulate, gradientColor);
 	}
 
 	private void SetTime(int timeRemainingSeconds)
@@ -100,10 +100,10 @@ public partial class InGameDisplay : Node2D, IDisplay
 		CallThreadSafe(MethodName.SetTime, remaining);
 	}
 
-	public void SetTeamsSafe(string leftName, Color? leftColor)
+	public void SetTeamsSafe(string teamName, Color? gradientColor)
 	{
 		// A missing colour becomes opaque white, which leaves the gradient untinted.
-		CallThreadSafe(MethodName.SetTeams, leftName, leftColor ?? new Color(1, 1, 1, 1));
+		CallThreadSafe(MethodName.SetTeams, teamName, gradientColor ?? new Color(1, 1, 1, 1));
 	}
 
 	public void SetScoreSafe(int score)
