@@ -87,7 +87,7 @@ public partial class ResultDisplay : Node2D, IDisplay
         _categoryB.SetText(string.Format(BTemplate, 0));
         _categoryC.SetText(string.Format(CTemplate, 0));
         _categoryD.SetText(string.Format(DTemplate, 0));
-        _totalScore.SetText($"00");
+        _totalScore.SetText("00");
         
         // The score fields are read only when each callback fires. A SetScore call made before
         // that moment still changes what is counted to.
@@ -155,7 +155,7 @@ public partial class ResultDisplay : Node2D, IDisplay
         // 4/3 s.
         foreach (var label in new[]{_categoryD, _categoryC, _categoryB, _categoryA})
         {
-            tween.TweenInterval((i) / 3d).Finished += () =>
+            tween.TweenInterval(i / 3d).Finished += () =>
             {
                 var hideTween = GetTree().CreateTween().SetParallel().SetTrans(Tween.TransitionType.Back);
                 hideTween.TweenProperty(label, "position", new Vector2(70f, 70f), 1);
@@ -188,7 +188,7 @@ public partial class ResultDisplay : Node2D, IDisplay
     
     #region Thread safe setters
     public void SetTeamsSafe(string teamName, Color? gradientColor=null, Color? plateColor=null, Color? plateContentColor=null) =>
-        CallThreadSafe("SetTeams", teamName, gradientColor ?? new Color(1, 1, 1, 1), plateColor ?? new Color(1, 1, 1, 1), plateContentColor ?? new Color(1, 1, 1, 1));
+        CallThreadSafe(MethodName.SetTeams, teamName, gradientColor ?? new Color(1, 1, 1, 1), plateColor ?? new Color(1, 1, 1, 1), plateContentColor ?? new Color(1, 1, 1, 1));
     #endregion
     #region Unsafe setters
     private void SetTeams(string teamName, Color gradientColor, Color plateColor, Color plateContentColor)
