@@ -1,5 +1,4 @@
 using Godot;
-using Color = Godot.Color;
 
 namespace RenderBoxDisplay.scripts;
 
